@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test gets a game server on a free loopback port and the scene as the example builds it.</summary>
+public abstract class SceneTest
+{
+  protected readonly StringWriter console = new StringWriter();
+
+  protected SceneTest()
+  {
+    Console.SetOut(console);
+    var free = new TcpListener(IPAddress.Loopback, 0);
+    free.Start();
+    var address = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+    free.Stop();
+    new GameServer(address);
+    Scene.Build(address);
+  }
+
+  protected static void Do(params string[] lines)
+  {
+    foreach (var line in lines) Scene.Frame(line);
+  }
+
+  protected static string Shown(string field) => ((Text)Scene.Field(field)).text;
+  protected static void Answer(params string[] lines) => Console.SetIn(new StringReader(string.Join("\n", lines)));
+  protected string Sms(string phone) => Regex.Matches(console.ToString(), $"SMS to {phone}: your code is (\\d+)").Last().Groups[1].Value;
+}
