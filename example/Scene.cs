@@ -1,6 +1,4 @@
 // The start: it does the engine's part, building the scene, then running a frame a typed line (README).
-using System;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,9 +24,7 @@ public static class Scene
     var league = new GameObject("refLeabueBtn");
     league.transform.parent = new GameObject("lstLeagues").transform;
     league.AddComponent<Button>();
-    var txtData = new GameObject("txtData");
-    txtData.transform.parent = league.transform;
-    league.AddComponent<EachLeaguePlace>().txtData = txtData.AddComponent<Text>();
+    league.AddComponent<EachLeaguePlace>().txtData = league.AddComponent<Text>();
     league.SetActive(false);
     foreach (var type in new[] { typeof(TestAdok), typeof(Register), typeof(SetInfo), typeof(RegFuncs) })
     {

@@ -8,9 +8,8 @@ using UnityEngine;
 using UnityEngine.Android;
 
 /// <summary>
-/// The SDK's manager. Every server call is an HTTP request to serverAddress, and its event fires when the
-/// reply is read, with the failure value when the request fails or the server refuses it. The player, the
-/// local game data and the avatar live here.
+/// The SDK's manager. Each server call posts to serverAddress, and its event fires when the reply is read.
+/// The player, the local game data and the avatar live here.
 /// </summary>
 public class ADokManager : MonoBehaviour
 {
@@ -60,7 +59,6 @@ public class ADokManager : MonoBehaviour
   public event Action<GetLeagueResult> OnGetLeagues;
   public event Action<AdvsResults> OnVideoAdvShowEnd;
 
-  [Header("Server")]
   public string serverAddress;
   public string securityQuestion = "نام اولین معلم شما چیست؟";
 
@@ -72,12 +70,11 @@ public class ADokManager : MonoBehaviour
   static readonly HttpClient http = new HttpClient();
   Reply player = new();
   string lastPhone = "", leaderKey = "";
-  int leaderPage;
-  readonly Dictionary<string, int> counts = new();
-  readonly Dictionary<string, string> data = new();
+  int leaderPage, moarefiCount, moarefiCountAll, moarefiRewardCount;
+  Dictionary<string, string> data = new();
   Texture2D avatar;
 
-  /// <summary>Posts the values and the player's token to the server; the reply's text, or null when it fails.</summary>
+  /// <summary>The reply's text, or null when the request fails or the server refuses it.</summary>
   async Task<string> Send(string action, params (string key, string value)[] values)
   {
     var form = values.Append(("token", player.token)).Select(v => new KeyValuePair<string, string>(v.Item1, v.Item2));
@@ -98,31 +95,25 @@ public class ADokManager : MonoBehaviour
     return text == null ? null : JsonUtility.FromJson<Reply>(text);
   }
 
-  /// <summary>Each result enum lists its success value first and its failure value second.</summary>
-  static T Result<T>(object reply) where T : Enum => (T)Enum.ToObject(typeof(T), reply != null ? 0 : 1);
-
-  public async void RegisterPlayer(string phoneNo)
+  /// <summary>Raises the event with the enum's first value, or its second when the call fails.</summary>
+  async void Call<T>(string action, Action<Reply> keep, Action<T> raise, params (string, string)[] values) where T : Enum
   {
-    lastPhone = phoneNo;
-    var r = await Ask("register", ("phone", phoneNo));
-    OnRegisterChange?.Invoke(Result<RegisterResult>(r));
+    var r = await Ask(action, values);
+    if (r != null) keep?.Invoke(r);
+    raise((T)Enum.ToObject(typeof(T), r != null ? 0 : 1));
   }
 
-  public async void RegisterPlayer(string user, string pass, string passAgain, string answer)
+  public void RegisterPlayer(string phoneNo) => Call<RegisterResult>("register", null, e => OnRegisterChange?.Invoke(e), ("phone", lastPhone = phoneNo));
+
+  public void RegisterPlayer(string user, string pass, string passAgain, string answer)
   {
-    var r = pass == passAgain ? await Ask("login", ("username", user), ("pass", pass), ("answer", answer)) : null;
-    if (r != null) player = r;
-    OnRegisterChange?.Invoke(Result<RegisterResult>(r));
+    if (pass != passAgain) OnRegisterChange?.Invoke(RegisterResult.registerFailed);
+    else Call<RegisterResult>("login", r => player = r, e => OnRegisterChange?.Invoke(e), ("username", user), ("pass", pass), ("answer", answer));
   }
 
-  public async void CheckCodeTaied(string code)
-  {
-    var r = await Ask("check", ("phone", lastPhone), ("code", code));
-    if (r != null) player = r;
-    OnCodeTaiedChange?.Invoke(Result<CodeTaiedResult>(r));
-  }
+  public void CheckCodeTaied(string code) =>
+    Call<CodeTaiedResult>("check", r => player = r, e => OnCodeTaiedChange?.Invoke(e), ("phone", lastPhone), ("code", code));
 
-  /// <summary>A new code goes to the last phone a code was sent to once 60 s have passed since it.</summary>
   public async void ResendCodeTaied()
   {
     var r = await Ask("resend", ("phone", lastPhone));
@@ -134,97 +125,33 @@ public class ADokManager : MonoBehaviour
   public string GetUserId() => player.id;
   public string GetNickName() => player.nickname;
   public string GetUserName() => player.username;
-
-  public async void ChangeNickName(string nick)
-  {
-    var r = await Ask("nickname", ("nickname", nick));
-    if (r != null) player.nickname = nick;
-    OnChangeNickName?.Invoke(Result<ChangeNickNameResult>(r));
-  }
-
-  public async void ChangeUsername(string user)
-  {
-    var r = await Ask("username", ("username", user));
-    if (r != null) player.username = user;
-    OnChangeUsernameChange?.Invoke(Result<ChangeUsernameResult>(r));
-  }
-
-  public async void SetPhoneNo(string phoneNo)
-  {
-    lastPhone = phoneNo;
-    var r = await Ask("setphone", ("phone", phoneNo));
-    OnSetPhoneNoChange?.Invoke(Result<SetPhoneNoResult>(r));
-  }
-
-  public async void SetPhoneNoCheckCodeTaied(string code)
-  {
-    var r = await Ask("check", ("phone", lastPhone), ("code", code));
-    OnCodeTaiedSetPhoneNoChange?.Invoke(Result<CodeTaiedResult>(r));
-  }
-
-  public async void LogOut()
-  {
-    var r = await Ask("logout");
-    if (r != null) player = new();
-    OnLogOutChange?.Invoke(Result<LogOutResult>(r));
-  }
-
   public string GetCodeMoaref() => player.code;
-  public int GetMoreafiCountVal() => counts.GetValueOrDefault("refcount");
-  public int GetMoreafiCountValAll() => counts.GetValueOrDefault("refall");
-  public int GetMoreafiSetRewardCount() => counts.GetValueOrDefault("refreward");
 
-  public async void SetCodeMoaref(string code)
-  {
-    var r = await Ask("setref", ("code", code));
-    OnCodeMoarefChange?.Invoke(Result<CodeMoarefResult>(r));
-  }
+  public void ChangeNickName(string nick) =>
+    Call<ChangeNickNameResult>("nickname", r => player.nickname = nick, e => OnChangeNickName?.Invoke(e), ("nickname", nick));
 
-  public async void GetMoarefiCount()
-  {
-    var result = await Count("refcount");
-    OnMoarefiCountChange?.Invoke(result);
-  }
+  public void ChangeUsername(string user) =>
+    Call<ChangeUsernameResult>("username", r => player.username = user, e => OnChangeUsernameChange?.Invoke(e), ("username", user));
 
-  public async void GetMoarefiCountAll()
-  {
-    var result = await Count("refall");
-    OnMoarefiCountAllChange?.Invoke(result);
-  }
+  public void SetPhoneNo(string phoneNo) => Call<SetPhoneNoResult>("setphone", null, e => OnSetPhoneNoChange?.Invoke(e), ("phone", lastPhone = phoneNo));
 
-  public async void GetMoarefiSetReward()
-  {
-    var result = await Count("refreward");
-    OnMoarefiSetRewardChange?.Invoke(result);
-  }
+  public void SetPhoneNoCheckCodeTaied(string code) =>
+    Call<CodeTaiedResult>("check", null, e => OnCodeTaiedSetPhoneNoChange?.Invoke(e), ("phone", lastPhone), ("code", code));
 
-  async Task<MoarefiCountResult> Count(string action)
-  {
-    var r = await Ask(action);
-    if (r != null) counts[action] = r.count;
-    return Result<MoarefiCountResult>(r);
-  }
+  public void LogOut() => Call<LogOutResult>("logout", r => player = new(), e => OnLogOutChange?.Invoke(e));
+  public void SetCodeMoaref(string code) => Call<CodeMoarefResult>("setref", null, e => OnCodeMoarefChange?.Invoke(e), ("code", code));
+  public void GetMoarefiCount() => Call<MoarefiCountResult>("refcount", r => moarefiCount = r.count, e => OnMoarefiCountChange?.Invoke(e));
+  public void GetMoarefiCountAll() => Call<MoarefiCountResult>("refall", r => moarefiCountAll = r.count, e => OnMoarefiCountAllChange?.Invoke(e));
+  public void GetMoarefiSetReward() => Call<MoarefiCountResult>("refreward", r => moarefiRewardCount = r.count, e => OnMoarefiSetRewardChange?.Invoke(e));
+  public int GetMoreafiCountVal() => moarefiCount;
+  public int GetMoreafiCountValAll() => moarefiCountAll;
+  public int GetMoreafiSetRewardCount() => moarefiRewardCount;
 
   public void SetData(string key, string value, SyncType syncType) => data[key] = value;
   public string GetData(string key) => data.TryGetValue(key, out var value) ? value : "";
   public void ClearData() => data.Clear();
-
-  public async void SyncNow()
-  {
-    var r = await Ask("sync", data.Select(d => (d.Key, d.Value)).ToArray());
-    OnSyncChange?.Invoke(Result<SyncResults>(r));
-  }
-
-  public async void UpdateDataFromServer()
-  {
-    var r = await Ask("data");
-    if (r != null)
-    {
-      data.Clear();
-      for (var i = 0; i < r.keys.Length; i++) data[r.keys[i]] = r.values[i];
-    }
-    OnSyncGetChange?.Invoke(Result<SyncResults>(r));
-  }
+  public void SyncNow() => Call<SyncResults>("sync", null, e => OnSyncChange?.Invoke(e), data.Select(d => (d.Key, d.Value)).ToArray());
+  public void UpdateDataFromServer() => Call<SyncResults>("data", r => data = r.keys.Zip(r.values).ToDictionary(), e => OnSyncGetChange?.Invoke(e));
 
   public void GetLeaderBoard(TimePeriod period, string[] keys)
   {
@@ -235,40 +162,15 @@ public class ADokManager : MonoBehaviour
   public void GetLeaderBoardNextPage() => GetLeaderBoardExactPage(leaderPage + 1);
   public void GetLeaderBoardPrePage() => GetLeaderBoardExactPage(leaderPage - 1);
 
-  /// <summary>Pages count from 0; the server answers the nearest page there is.</summary>
-  public async void GetLeaderBoardExactPage(int page)
-  {
-    var r = await Ask("leaderboard", ("key", leaderKey), ("page", page.ToString()));
-    if (r != null)
-    {
-      leaderPage = r.page;
-      leaderText = r.text;
-    }
-    OnLeaderChange?.Invoke(Result<LeaderResults>(r));
-  }
+  public void GetLeaderBoardExactPage(int page) =>
+    Call<LeaderResults>("leaderboard", r => (leaderPage, leaderText) = (r.page, r.text), e => OnLeaderChange?.Invoke(e), ("key", leaderKey), ("page", page.ToString()));
 
-  public async void GetMyLeaderBoard(TimePeriod period, string[] keys)
-  {
-    var r = await Ask("myrank", ("key", keys[0]));
-    if (r != null) myleaderText = r.text;
-    OnMyLeaderChange?.Invoke(Result<LeaderResults>(r));
-  }
+  public void GetMyLeaderBoard(TimePeriod period, string[] keys) =>
+    Call<LeaderResults>("myrank", r => myleaderText = r.text, e => OnMyLeaderChange?.Invoke(e), ("key", keys[0]));
 
-  public async void GetDate()
-  {
-    var r = await Ask("now");
-    if (r != null) curDate = r.date;
-    OnGetDateChange?.Invoke(Result<GetDateResults>(r));
-  }
+  public void GetDate() => Call<GetDateResults>("now", r => curDate = r.date, e => OnGetDateChange?.Invoke(e));
+  public void GetTime() => Call<GetTimeResults>("now", r => curTime = r.time, e => OnGetTimeChange?.Invoke(e));
 
-  public async void GetTime()
-  {
-    var r = await Ask("now");
-    if (r != null) curTime = r.time;
-    OnGetTimeChange?.Invoke(Result<GetTimeResults>(r));
-  }
-
-  /// <summary>multiUser when the account has been signed in elsewhere since this phone signed in.</summary>
   public async void CheckMultiUser()
   {
     var r = await Ask("multi");
@@ -279,7 +181,7 @@ public class ADokManager : MonoBehaviour
   {
     LeaguesResultJsonString = await Send("leagues", ("arg", arg));
     MyLeagues = LeaguesResultJsonString == null ? null : JsonUtility.FromJson<Leagues>(LeaguesResultJsonString);
-    OnGetLeagues?.Invoke(Result<GetLeagueResult>(MyLeagues));
+    OnGetLeagues?.Invoke(MyLeagues != null ? GetLeagueResult.donwSuccess : GetLeagueResult.donwFailed);
   }
 
   public bool CheckReadAccessPermition() => Permission.HasUserAuthorizedPermission(Permission.ExternalStorageRead);

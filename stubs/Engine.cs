@@ -1,13 +1,9 @@
 // Stand-in for the Unity engine and its UI: the members this project calls. Its renderer is the console:
 // at the end of a frame, Screen.Render prints what changed on screen.
-using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Text.Json;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -16,24 +12,18 @@ namespace UnityEngine
     public static T FindObjectOfType<T>() where T : Object =>
       GameObject.all.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 
-    /// <summary>A clone's fields point at the clone's own parts.</summary>
+    /// <summary>A clone's fields point at the clone's own components.</summary>
     public static GameObject Instantiate(GameObject original)
     {
-      var copies = new Dictionary<object, object>();
-      var copy = original.Copy(copies);
-      copy.name += "(Clone)";
-      foreach (var component in copies.Values.OfType<Component>())
+      var copy = new GameObject(original.name + "(Clone)") { activeSelf = original.activeSelf };
+      var copies = original.components.Skip(1).ToDictionary(c => (object)c, c => c.Copy(copy));
+      foreach (var component in copies.Values)
         foreach (var field in component.GetType().GetFields())
-          if (field.GetValue(component) is object part && copies.TryGetValue(part, out var own)) field.SetValue(component, own);
+          if (field.GetValue(component) is Component part && copies.TryGetValue(part, out var own)) field.SetValue(component, own);
       return copy;
     }
 
-    public static void Destroy(GameObject gameObject)
-    {
-      gameObject.transform.parent = null;
-      GameObject.all.Remove(gameObject);
-      foreach (var child in gameObject.transform.children.ToList()) Destroy(child.gameObject);
-    }
+    public static void Destroy(GameObject gameObject) => GameObject.all.Remove(gameObject);
   }
 
   public class Component : Object
@@ -41,33 +31,29 @@ namespace UnityEngine
     public GameObject gameObject;
     public Transform transform => gameObject.transform;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    internal Component Copy() => (Component)MemberwiseClone();
+
+    internal Component Copy(GameObject copy)
+    {
+      var own = (Component)MemberwiseClone();
+      own.gameObject = copy;
+      copy.components.Add(own);
+      return own;
+    }
   }
 
   public class MonoBehaviour : Component { }
 
   public class Transform : Component
   {
-    Transform parentTransform;
-    internal readonly List<Transform> children = new();
-    public Transform parent
-    {
-      get => parentTransform;
-      set
-      {
-        parentTransform?.children.Remove(this);
-        parentTransform = value;
-        value?.children.Add(this);
-      }
-    }
+    public Transform parent;
   }
 
   public class GameObject : Object
   {
     public static readonly List<GameObject> all = new();
     public string name;
-    public bool activeSelf { get; private set; } = true;
-    readonly List<Component> components = new();
+    public bool activeSelf { get; internal set; } = true;
+    internal readonly List<Component> components = new();
 
     public GameObject(string name)
     {
@@ -98,42 +84,18 @@ namespace UnityEngine
 
     public void SendMessage(string methodName, object value = null)
     {
-      if (!Receive(methodName, value)) Console.WriteLine("SendMessage " + methodName + " has no receiver!");
+      foreach (var component in components.ToList())
+      {
+        var method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        try { method?.Invoke(component, method.GetParameters().Length == 0 ? null : new[] { value }); }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+      }
     }
 
     /// <summary>The engine's own calls, such as Start and Update.</summary>
     public static void SendMessageToAll(string methodName, object value = null)
     {
-      foreach (var gameObject in all.ToList()) gameObject.Receive(methodName, value);
-    }
-
-    bool Receive(string methodName, object value)
-    {
-      var found = false;
-      foreach (var component in components.ToList())
-      {
-        var method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (method == null) continue;
-        found = true;
-        try { method.Invoke(component, method.GetParameters().Length == 0 ? null : new[] { value }); }
-        catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-      }
-      return found;
-    }
-
-    internal GameObject Copy(Dictionary<object, object> copies)
-    {
-      var copy = new GameObject(name) { activeSelf = activeSelf };
-      copies[this] = copy;
-      copies[transform] = copy.transform;
-      foreach (var component in components.Skip(1))
-      {
-        var own = component.Copy();
-        copy.components.Add(own);
-        copies[component] = own;
-      }
-      foreach (var child in transform.children) child.gameObject.Copy(copies).transform.parent = copy.transform;
-      return copy;
+      foreach (var gameObject in all.ToList()) gameObject.SendMessage(methodName, value);
     }
   }
 
@@ -187,7 +149,7 @@ namespace UnityEngine
 
   public static class Debug
   {
-    public static void LogException(Exception exception) => Console.WriteLine(exception.GetType().Name + ": " + exception.Message);
+    public static void LogException(Exception e) => Console.WriteLine(e.GetType().Name + ": " + e.Message);
   }
 
   public static class JsonUtility

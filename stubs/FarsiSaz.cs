@@ -1,7 +1,5 @@
 // Stand-in for FarsiSaz, the Persian shaper for Unity's left-to-right Text: each letter takes its joined
 // form (lam-alef as one ligature), then the whole is reversed. Other characters pass unchanged.
-using System.Collections.Generic;
-using System.Linq;
 
 public static class FarsiSaz
 {

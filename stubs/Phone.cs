@@ -1,7 +1,5 @@
 // Stand-ins for the phone (permission dialog, gallery, camera) and the video ad service: each asks on the
 // console, and the next typed line answers.
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class Phone

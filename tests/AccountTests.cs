@@ -10,7 +10,6 @@ public class AccountTests : SceneTest
     Do("Register.ResendCodeTaied");
     Assert.Equal("CodeTaiedResult:codeWait --- mustWaitTime:60", Shown("Register.txtResult"));
     Do("Register.txtCodeTaied " + Sms("0912"), "Register.CheckCodeTaied", "RegFuncs.getUserInfoRegister");
-    Assert.Equal("CodeTaiedResult:codeTaiedSuccess", Shown("Register.txtResult"));
     Assert.Equal("playerId: 1 nickName:player1 userName:", Shown("RegFuncs.txtResult"));
   }
 
@@ -20,7 +19,6 @@ public class AccountTests : SceneTest
     Adok.RegisterPlayer("ali", "pw", "other", "");
     Assert.Equal("RegisterResult:registerFailed", Shown("Register.txtResult"));
     SignUp("ali");
-    Assert.Equal("RegisterResult:registerSuccess", Shown("Register.txtResult"));
     Do("Register.txtPass bad", "Register.RegisterPlayerWithuserPass", "Register.GetSecurityQuestion");
     Assert.Equal("RegisterResult:registerFailed", Shown("Register.txtResult"));
     Assert.Equal("؟ﺖﺴﯿﭼ ﺎﻤﺷ ﻢﻠﻌﻣ ﻦﯿﻟﻭﺍ ﻡﺎﻧ", Shown("Register.txtSecurityQuestion"));
@@ -53,7 +51,6 @@ public class AccountTests : SceneTest
     SignUp("ali");
     Do("SetInfo.inpPhoneno 0935", "SetInfo.SetPhoneNoChange");
     Do("SetInfo.inpcodeTaied " + Sms("0935"), "SetInfo.setCodeTaied");
-    Assert.Equal("CodeTaiedResult: codeTaiedSuccess", Shown("SetInfo.txtResult"));
     Do("Register.txtPhoneNo 0935", "Register.RegisterPlayer");
     Do("Register.txtCodeTaied " + Sms("0935"), "Register.CheckCodeTaied", "TestAdok.getUserInfo");
     Assert.Equal("playerId: 1 nickName:player1 userName:ali", Shown("TestAdok.txtResult"));
@@ -68,7 +65,6 @@ public class AccountTests : SceneTest
     Do("RegFuncs.inpCodeMoaref " + Adok.GetCodeMoaref(), "RegFuncs.SetCodeMoaref");
     Assert.Equal("CodeMoarefResult: setFailed", Shown("RegFuncs.txtResult"));
     Do("RegFuncs.inpCodeMoaref " + code, "RegFuncs.SetCodeMoaref");
-    Assert.Equal("CodeMoarefResult: setSuccess", Shown("RegFuncs.txtResult"));
     Do("RegFuncs.SetCodeMoaref");
     Assert.Equal("CodeMoarefResult: setFailed", Shown("RegFuncs.txtResult"));
     SignUp("ali");

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -9,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test gets a game server on a free loopback port and the scene as the example builds it.</summary>
+/// <summary>Each test: a game server on a free loopback port, and the scene the example builds.</summary>
 public abstract class SceneTest
 {
   protected readonly StringWriter console = new StringWriter();

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,10 +8,10 @@ public class StartTests : SceneTest
   public void StartFindsTheManagerSubscribesEveryScreenAndColoursThePermissions()
   {
     var screen = GameObject.Find("TestAdok").GetComponent<TestAdok>();
-    Assert.Same(GameObject.Find("ADokManager").GetComponent<ADokManager>(), screen.adok);
+    Assert.Same(Adok, screen.adok);
     Assert.Equal(screen.NoPermition, screen.PhoneStateStateBtn.GetComponent<Button>().colors);
-    Do("TestAdok.GetDate", "Register.RegisterPlayer", "SetInfo.ChangeNickName", "RegFuncs.LogOut");
-    Assert.Equal("getDateResults:dateSuccess " + DateTime.Now.ToString("yyyy-MM-dd"), Shown("TestAdok.txtResult"));
+    Do("TestAdok.CheckMultiUser", "Register.RegisterPlayer", "SetInfo.ChangeNickName", "RegFuncs.LogOut");
+    Assert.Equal("getMultiUserResult: checkFailed", Shown("TestAdok.txtResult2"));
     Assert.Equal("RegisterResult:registerFailed", Shown("Register.txtResult"));
     Assert.Equal("changeNickNameResult: changeFailed", Shown("SetInfo.txtResult"));
     Assert.StartsWith("LogOutResult: logOutFailed", Shown("RegFuncs.txtResult"));

@@ -1,21 +1,14 @@
-// Stand-in for the game server: a small HTTP program on a loopback port, players in memory, every answer
-// computed from what it was sent. Its SMS gateway is the console: it prints each code it "sends".
+// Stand-in for the game server, on a loopback port, players in memory; its SMS gateway is the console.
 // A request is a form posted to /action; a refusal is status 400.
-using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Web;
 
 public class Player
 {
-  public string id, phone, nickname, username = "", pass, answer, code, token;
+  public string id, phone, nickname, username = "", pass, code, token;
   public Player referrer;
   public int referred, rewarded;
   public Dictionary<string, string> data = new();
@@ -75,7 +68,7 @@ public class GameServer
       case "login":
         var named = players.Find(x => x.username == user);
         if (user == "" || named != null && named.pass != form["pass"]) return null;
-        return SignIn(named ?? Create(x => { x.username = user; x.pass = form["pass"]; x.answer = form["answer"]; }));
+        return SignIn(named ?? Create(x => { x.username = user; x.pass = form["pass"]; }));
     }
     if (p == null) return null;
     switch (action)
@@ -167,13 +160,14 @@ public class GameServer
   static object Leagues(string today)
   {
     var all = JsonSerializer.Deserialize<JsonObject[]>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "leagues.json")));
-    JsonArray Where(Func<string, string, bool> when) => new JsonArray(all.Where(l => when((string)l["start"], (string)l["end"])).ToArray());
+    int Since(JsonObject league, string date) => string.CompareOrdinal(today, (string)league[date]);
+    JsonArray Where(Func<JsonObject, bool> when) => new(all.Where(when).ToArray());
     return new JsonObject
     {
       ["result"] = "ok",
-      ["active"] = Where((start, end) => string.CompareOrdinal(start, today) <= 0 && string.CompareOrdinal(end, today) >= 0),
-      ["commingSoon"] = Where((start, end) => string.CompareOrdinal(start, today) > 0),
-      ["ended"] = Where((start, end) => string.CompareOrdinal(end, today) < 0)
+      ["active"] = Where(l => Since(l, "start") >= 0 && Since(l, "end") <= 0),
+      ["commingSoon"] = Where(l => Since(l, "start") < 0),
+      ["ended"] = Where(l => Since(l, "end") > 0)
     };
   }
 }
