@@ -122,10 +122,10 @@ public class ADokManager : MonoBehaviour
   }
 
   public string getSecurityQuestion() => securityQuestion;
-  public string GetUserId() => player.id;
-  public string GetNickName() => player.nickname;
-  public string GetUserName() => player.username;
-  public string GetCodeMoaref() => player.code;
+  public string GetUserId() => player.id ?? "";
+  public string GetNickName() => player.nickname ?? "";
+  public string GetUserName() => player.username ?? "";
+  public string GetCodeMoaref() => player.code ?? "";
 
   public void ChangeNickName(string nick) =>
     Call<ChangeNickNameResult>("nickname", r => player.nickname = nick, e => OnChangeNickName?.Invoke(e), ("nickname", nick));
