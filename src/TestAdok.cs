@@ -402,6 +402,7 @@ public class TestAdok : MonoBehaviour
   }
   public void SetDataSync()
   {
+    SetDataNoSync();
     SyncNow();
   }
 

@@ -7,7 +7,9 @@ public class DataTests : SceneTest
   public void DataIsKeptSyncedClearedAndFetched()
   {
     SignUp("ali");
-    Do("TestAdok.SetDataNoSync", "TestAdok.SetDataSync", "TestAdok.ClearCatch", "TestAdok.GetData");
+    Do("TestAdok.SetDataNoSync", "TestAdok.GetData");
+    Assert.Equal("score:12 gems:", Shown("TestAdok.txtResult"));
+    Do("TestAdok.ClearCatch", "TestAdok.SetDataSync", "TestAdok.ClearCatch", "TestAdok.GetData");
     Assert.Equal("score: gems:", Shown("TestAdok.txtResult"));
     Do("TestAdok.GetLastData", "TestAdok.GetData");
     Assert.Equal("score:12 gems:", Shown("TestAdok.txtResult"));
