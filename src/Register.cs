@@ -58,9 +58,9 @@ public class Register : MonoBehaviour
     // The question text goes through FarsiSaz.MakeMePersian before display in the Text component.
     txtSecurityQuestion.text = FarsiSaz.MakeMePersian(adok.getSecurityQuestion());
   }
-  private void Adok_OnRegisterChange(ADokManager.RegisterResult resgisterResult)
+  private void Adok_OnRegisterChange(ADokManager.RegisterResult registerResult)
   {
-    txtResult.text = "RegisterResult:" + resgisterResult.ToString();
+    txtResult.text = "RegisterResult:" + registerResult.ToString();
   }
   private void Adok_OnResendCodeTaiedChange(ADokManager.CodeTaiedResult CodeTaiedResult)
   {
