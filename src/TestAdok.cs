@@ -232,9 +232,9 @@ public class TestAdok : MonoBehaviour
     }
   }
 
-  private void Adok_OnGetLeagues(ADokManager.GetLeagueResult getLeagueResultResult)
+  private void Adok_OnGetLeagues(ADokManager.GetLeagueResult getLeagueResult)
   {
-    txtResult.text = "getLeagueResultResult: " + getLeagueResultResult.ToString() + " " + adok.LeaguesResultJsonString;
+    txtResult.text = "getLeagueResultResult: " + getLeagueResult.ToString() + " " + adok.LeaguesResultJsonString;
 
 
     // League buttons from the previous response are destroyed first, so repeated requests do not
@@ -249,7 +249,7 @@ public class TestAdok : MonoBehaviour
     CreatedLeagues.Clear();
     // Buttons are rebuilt only on donwSuccess with result "ok". Any other result leaves the list
     // empty.
-    if (getLeagueResultResult == ADokManager.GetLeagueResult.donwSuccess)
+    if (getLeagueResult == ADokManager.GetLeagueResult.donwSuccess)
     {
       if (adok.MyLeagues != null)
       {
