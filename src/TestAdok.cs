@@ -507,12 +507,12 @@ public class TestAdok : MonoBehaviour
 
   public void ShowAvatarImg()
   {
-    Texture2D tt = adok.GetAvatarImage();
+    Texture2D texture = adok.GetAvatarImage();
     // Nothing is shown until adok has an avatar texture. Each call creates a new sprite covering
     // the whole texture, centred.
-    if (tt != null)
+    if (texture != null)
     {
-      AvatarImg.sprite = Sprite.Create(tt, new Rect(0, 0, tt.width, tt.height), new Vector2(0.5f, 0.5f));
+      AvatarImg.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
   }
 
