@@ -67,9 +67,9 @@ public class RegFuncs : MonoBehaviour
     txtResult.text = "LogOutResult: " + LogOutResult.ToString() + " --- playerId: " + adok.GetUserId() + " nickName:" + adok.GetNickName() + " userName:" + adok.GetUserName();
   }
 
-  private void Adok_OnCodeMoarefChange(ADokManager.CodeMoarefResult cmResult)
+  private void Adok_OnCodeMoarefChange(ADokManager.CodeMoarefResult result)
   {
-    txtResult.text = "CodeMoarefResult: " + cmResult.ToString();
+    txtResult.text = "CodeMoarefResult: " + result.ToString();
   }
 
   public void getUserInfoRegister()
@@ -79,21 +79,21 @@ public class RegFuncs : MonoBehaviour
       + " userName:" + adok.GetUserName();
   }
 
-  private void Adok_OnMoarefiCountChange(ADokManager.MoarefiCountResult cmResult)
+  private void Adok_OnMoarefiCountChange(ADokManager.MoarefiCountResult result)
   {
     // The count is read from adok when the event fires, so it shows whatever value adok holds at
     // that moment.
-    txtResult.text = "MoarefiCountResult: " + cmResult.ToString() + " count:" + adok.GetMoreafiCountVal();
+    txtResult.text = "MoarefiCountResult: " + result.ToString() + " count:" + adok.GetMoreafiCountVal();
   }
 
-  private void Adok_OnMoarefiCountAllChange(ADokManager.MoarefiCountResult cmResult)
+  private void Adok_OnMoarefiCountAllChange(ADokManager.MoarefiCountResult result)
   {
-    txtResult.text = "MoarefiCountAllResult: " + cmResult.ToString() + " count:" + adok.GetMoreafiCountValAll();
+    txtResult.text = "MoarefiCountAllResult: " + result.ToString() + " count:" + adok.GetMoreafiCountValAll();
   }
 
-  private void Adok_OnMoarefiSetRewardChange(ADokManager.MoarefiCountResult cmResult)
+  private void Adok_OnMoarefiSetRewardChange(ADokManager.MoarefiCountResult result)
   {
-    txtResult.text = "MoarefiSetRewardResult: " + cmResult.ToString() + " count:" + adok.GetMoreafiSetRewardCount();
+    txtResult.text = "MoarefiSetRewardResult: " + result.ToString() + " count:" + adok.GetMoreafiSetRewardCount();
   }
 
 }

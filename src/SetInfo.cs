@@ -44,9 +44,9 @@ public class SetInfo : MonoBehaviour
     adok.ChangeUsername(inpUserName.text);
   }
 
-  private void Adok_OnChangeUsernameChange(ADokManager.ChangeUsernameResult cmResult)
+  private void Adok_OnChangeUsernameChange(ADokManager.ChangeUsernameResult result)
   {
-    txtResult.text = "ChangeUsernameResult: " + cmResult.ToString();
+    txtResult.text = "ChangeUsernameResult: " + result.ToString();
   }
 
   public void SetPhoneNoChange()
@@ -80,8 +80,8 @@ public class SetInfo : MonoBehaviour
     txtResult.text = "CodeTaiedResult: " + CodeTaiedResult.ToString();
   }
 
-  private void Adok_OnSetPhoneNoChange(ADokManager.SetPhoneNoResult cmResult)
+  private void Adok_OnSetPhoneNoChange(ADokManager.SetPhoneNoResult result)
   {
-    txtResult.text = "SetPhoneNoResult: " + cmResult.ToString();
+    txtResult.text = "SetPhoneNoResult: " + result.ToString();
   }
 }
